@@ -22,7 +22,7 @@ namespace FenteVel
 
         public static UsbHidDeviceInfo GetDeviceInfoWithRealUsbProductId(UsbHidDeviceInfo deviceInfo)
         {
-            int realProductId = 0;
+            int realProductId = deviceInfo.ProductId;
             UsbHidDevice.UsbHidDevice device = new UsbHidDevice.UsbHidDevice(deviceInfo);
             if (device.HasGnProtocolSupport)
             {
