@@ -60,6 +60,19 @@ namespace FenteVel.Tests
             Click("buttonNext");
         }
 
+        /// <summary>Goes on from the device page with the firmware taken from a file.</summary>
+        public void NextWithoutServer()
+        {
+            Find<CheckBox>("checkBoxCheckForLatestFirmware").Checked = false;
+            Next();
+        }
+
+        /// <summary>Waits for the end of the update on the download page.</summary>
+        public void WaitForTheUpdate()
+        {
+            WaitUntil(() => Find<Button>("buttonNext").Enabled && Find<Button>("buttonNext").Text == "Finish");
+        }
+
         public IWizardPage CurrentPage
         {
             get { return (IWizardPage)typeof(MainForm).GetField("currentPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form); }
