@@ -1,7 +1,6 @@
 // Stand-in for the vendor's firmware update API: devices and the update engine work on the
 // records of the device file (see UsbDeviceScanner) and on firmware packages (see FwBuildVectorReader).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -252,10 +251,10 @@ namespace FirmwareUpdateApi
             this.headsetAddress = headsetAddress;
             BuildVectorInfo = FirmwareBuildVector.Read(firmwareFile);
             var target = Target();
-            if (target != null && target.Attribute("firmwareVersion") != null)
+            if (target != null)
             {
-                DeviceFirmwareVersion = new Version((string)target.Attribute("firmwareVersion"));
-                HeadsetMustBeUndockedBeforeRecovery = DeviceFile.Flag(DeviceFile.Device(devicePath), "dockableHeadset");
+                DeviceFirmwareVersion = new Version(DeviceFile.Text(target, "firmwareVersion"));
+                HeadsetMustBeUndockedBeforeRecovery = DeviceFile.Flag(target, "dockableHeadset");
             }
         }
 

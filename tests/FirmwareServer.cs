@@ -69,6 +69,7 @@ namespace FenteVel.Tests
         {
             server.Kill();
             server.WaitForExit();
+            Directory.Delete(Folder, true);
         }
     }
 }
