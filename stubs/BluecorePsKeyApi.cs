@@ -15,7 +15,7 @@ namespace BluecorePsKeyApi
     {
         public ReturnCode UpdateSerialNumber(string appendix)
         {
-            var devicesInUpdateMode = DeviceFile.AttachedDevices().Where(d => (string)d.Attribute("mode") == "update").ToList();
+            var devicesInUpdateMode = DeviceFile.AttachedDevices().Where(DeviceFile.InUpdateMode).ToList();
             if (devicesInUpdateMode.Count != 1)
             {
                 return ReturnCode.ReturnCodeDeviceCountError;

@@ -185,8 +185,8 @@ namespace FirmwareUpdateApi
 
         private XElement Answering(int gnpAddress)
         {
-            var device = DeviceFile.Device(DevicePath);
-            if (device == null || !HasGnProtocolSupport)
+            var device = DeviceFile.AnsweringGnProtocol(DevicePath);
+            if (device == null)
             {
                 throw new InvalidOperationException("No GN protocol answer from " + Name);
             }
@@ -331,7 +331,7 @@ namespace FirmwareUpdateApi
                 }
                 DeviceFile.Change(devicePath, record =>
                 {
-                    var target = headsetAddress == null ? record : record.Elements("Headset").First(h => (string)h.Attribute("btAddress") == headsetAddress);
+                    var target = headsetAddress == null ? record : DeviceFile.Headset(record, headsetAddress);
                     target.SetAttributeValue("firmwareVersion", FirmwareFileVersion.ToString());
                     if (LanguagePackRegion != Region.Unknown)
                     {
@@ -372,7 +372,7 @@ namespace FirmwareUpdateApi
             {
                 return device;
             }
-            return device.Elements("Headset").FirstOrDefault(h => (string)h.Attribute("btAddress") == headsetAddress);
+            return DeviceFile.Headset(device, headsetAddress);
         }
     }
 

@@ -25,8 +25,8 @@ namespace GnProtocolOverUsbHid
 
         public GnpPacket SendGnProtocolPacketAndWaitForResponse(GnpPacket request)
         {
-            var device = DeviceFile.Device(devicePath);
-            if (device == null || !DeviceFile.Flag(device, "gnProtocol") || (string)device.Attribute("mode") == "update")
+            var device = DeviceFile.AnsweringGnProtocol(devicePath);
+            if (device == null)
             {
                 throw new InvalidOperationException("No GN protocol answer from the device");
             }

@@ -76,9 +76,21 @@ namespace UsbDeviceScanner
             }
         }
 
+        /// <summary>The attached device with this path when it answers GN protocol (not in update mode), else null.</summary>
+        internal static XElement AnsweringGnProtocol(string path)
+        {
+            var record = Device(path);
+            return record != null && Flag(record, "gnProtocol") && !InUpdateMode(record) ? record : null;
+        }
+
+        internal static bool InUpdateMode(XElement record)
+        {
+            return (string)record.Attribute("mode") == "update";
+        }
+
         internal static int CurrentProductId(XElement record)
         {
-            return Hex(record, (string)record.Attribute("mode") == "update" ? "dfuProductId" : "productId");
+            return Hex(record, InUpdateMode(record) ? "dfuProductId" : "productId");
         }
 
         internal static string Text(XElement record, string name)
@@ -109,13 +121,18 @@ namespace UsbDeviceScanner
         /// <summary>The headset a dongle's GN protocol address 4 reaches: the one it is connected to.</summary>
         internal static XElement ConnectedHeadset(XElement dongle)
         {
-            var connected = Text(dongle, "connected");
-            var headset = dongle.Elements("Headset").FirstOrDefault(h => (string)h.Attribute("btAddress") == connected);
+            var headset = Headset(dongle, Text(dongle, "connected"));
             if (headset == null)
             {
                 throw new InvalidOperationException("The dongle is connected to no paired headset");
             }
             return headset;
+        }
+
+        /// <summary>The dongle's paired headset with this Bluetooth address, or null.</summary>
+        internal static XElement Headset(XElement dongle, string btAddress)
+        {
+            return dongle.Elements("Headset").FirstOrDefault(h => (string)h.Attribute("btAddress") == btAddress);
         }
     }
 }

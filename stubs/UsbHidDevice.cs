@@ -35,11 +35,7 @@ namespace UsbHidDevice
         /// <summary>GN protocol answers only in normal mode.</summary>
         public bool HasGnProtocolSupport
         {
-            get
-            {
-                var record = DeviceFile.Device(DevicePath);
-                return record != null && DeviceFile.Flag(record, "gnProtocol") && (string)record.Attribute("mode") != "update";
-            }
+            get { return DeviceFile.AnsweringGnProtocol(DevicePath) != null; }
         }
 
         public override bool Equals(object obj)
