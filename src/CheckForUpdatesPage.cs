@@ -140,6 +140,13 @@ namespace FenteVel
 
         public bool OnNext()
         {
+            if (newFwVersion == null)
+            {
+                // Nothing published to download: the firmware file is chosen by hand.
+                model.SkipFileSelection = false;
+                return true;
+            }
+
             bool isVersionAccepted = true;
             var fwUpdateDevice = model.DeviceToUpdate;
             if (fwUpdateDevice != null)

@@ -100,6 +100,25 @@ namespace FenteVel.Tests
         }
 
         [Fact]
+        public void AnUnpublishedFirmwareIsChosenFromAFile()
+        {
+            server.Publish("0421", "0.0.0", "speak510.zip");
+            using (var wizard = CheckForUpdates(Speak510WithServer))
+            {
+                wizard.WaitUntil(() => wizard.Find<Label>("labelFirmwareStatus").Text == "Firmware for your product is not yet published");
+                wizard.Next();
+                Assert.IsType<FirmwareFileSelectionPage>(wizard.CurrentPage);
+
+                wizard.Choose(Hardware.Package("2.2.0", "0422"));
+                wizard.Next();
+                Assert.IsType<GenericDownloadPage>(wizard.CurrentPage);
+                wizard.WaitForTheUpdate();
+                Assert.Equal("2.2.0", (string)Hardware.Device("sp510").Attribute("firmwareVersion"));
+                Assert.Empty(wizard.Messages);
+            }
+        }
+
+        [Fact]
         public void AnOtaHeadsetIsLookedUpByItsDfuProductId()
         {
             server.Publish("24A0", "1.3.0", "evolve2-65.zip");
@@ -112,7 +131,6 @@ namespace FenteVel.Tests
 
         [Theory]
         [InlineData("<MinimumFirmwareForAnnouncement>3.0.0</MinimumFirmwareForAnnouncement>", "2.2.0", "There are no firmware updates for your device.")]
-        [InlineData("", "0.0.0", "Firmware for your product is not yet published")]
         [InlineData(null, "2.2.0", "Unable to retrieve firmware info from Fenlario server")]
         public void TheServerAnswerIsTold(string more, string latestVersion, string status)
         {
