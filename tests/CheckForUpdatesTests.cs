@@ -81,22 +81,23 @@ namespace FenteVel.Tests
         [Fact]
         public void ADownloadCanBeAbortedAndStartedAgain()
         {
-            var package = Path.Combine(server.Folder, "big.zip");
-            File.WriteAllBytes(package, new byte[200 * 1024 * 1024]);
-            server.Publish("0421", "2.2.0", "big.zip");
-            using (var wizard = CheckForUpdates(Speak510WithServer))
+            using (var package = new HeldPackage(Hardware.Package("2.2.0", "0422")))
             {
-                wizard.WaitUntil(() => wizard.Find<Button>("buttonDownloadOrAbort").Text == "Abort");
-                wizard.Click("buttonDownloadOrAbort");
-                wizard.WaitUntil(() => wizard.Find<Label>("labelDownloadStatus").Text == "Download aborted");
-                Assert.Null(wizard.Model.FirmwareFilename);
+                server.Publish("0421", "2.2.0", package.Url);
+                using (var wizard = CheckForUpdates(Speak510WithServer))
+                {
+                    wizard.WaitUntil(() => wizard.Find<Button>("buttonDownloadOrAbort").Text == "Abort");
+                    wizard.Click("buttonDownloadOrAbort");
+                    wizard.WaitUntil(() => wizard.Find<Label>("labelDownloadStatus").Text == "Download aborted");
+                    Assert.Null(wizard.Model.FirmwareFilename);
 
-                wizard.Click("buttonDownloadOrAbort");
-                wizard.WaitUntil(() => wizard.Find<Label>("labelDownloadStatus").Text == "Download complete");
-                Assert.True(wizard.Find<Button>("buttonNext").Enabled);
-                File.Delete(wizard.Model.FirmwareFilename);
+                    package.Release();
+                    wizard.Click("buttonDownloadOrAbort");
+                    wizard.WaitUntil(() => wizard.Find<Label>("labelDownloadStatus").Text == "Download complete");
+                    Assert.True(wizard.Find<Button>("buttonNext").Enabled);
+                    File.Delete(wizard.Model.FirmwareFilename);
+                }
             }
-            File.Delete(package);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace FenteVel.Tests
@@ -70,6 +71,73 @@ namespace FenteVel.Tests
             server.Kill();
             server.WaitForExit();
             Directory.Delete(Folder, true);
+        }
+    }
+
+    /// <summary>
+    /// A firmware package served on 127.0.0.1 that answers no request until Release is called,
+    /// so that a download stays in progress for as long as the test needs.
+    /// </summary>
+    sealed class HeldPackage : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly ManualResetEvent released = new ManualResetEvent(false);
+        private readonly byte[] contents;
+
+        public HeldPackage(string package)
+        {
+            contents = File.ReadAllBytes(package);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public string Url
+        {
+            get { return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/held.zip"; }
+        }
+
+        public void Release()
+        {
+            released.Set();
+        }
+
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    using (var stream = client.GetStream())
+                    {
+                        try
+                        {
+                            var reader = new StreamReader(stream, Encoding.ASCII);
+                            while (!string.IsNullOrEmpty(reader.ReadLine()))
+                            {
+                            }
+                            released.WaitOne();
+                            var header = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: " + contents.Length + "\r\n\r\n");
+                            stream.Write(header, 0, header.Length);
+                            stream.Write(contents, 0, contents.Length);
+                        }
+                        catch (IOException)
+                        {
+                            // The request was aborted before its answer.
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // The listener was stopped.
+            }
+        }
+
+        public void Dispose()
+        {
+            released.Set();
+            listener.Stop();
         }
     }
 }
