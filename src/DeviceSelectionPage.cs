@@ -209,7 +209,7 @@ namespace FenteVel
                     // Check if this is the FWU device with a serial number 
                     // specified at the command line.
                     else if (model.TargetDeviceSerialNumber != null &&
-                        model.TargetDeviceSerialNumber.Contains(fwuDevice1.HidDevice.SerialNumber))
+                        model.TargetDeviceSerialNumber.Equals(fwuDevice1.HidDevice.SerialNumber))
                     {
                         selection = fwuDevice1;
                         selectionHasBeenMade = true;

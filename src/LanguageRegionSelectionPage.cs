@@ -268,8 +268,9 @@ namespace FenteVel
 
         public bool OnNext()
         {
-            // If the base language would change after the update, warn the user.
-            if (this.currentBaseLanguageCode != 0)
+            // If the base language would change after the update, warn the user. Without a region
+            // to choose, the region and with it the base language stay as they are.
+            if (this.currentBaseLanguageCode != 0 && this.comboBoxRegion.Visible)
             {
                 var found = false;
                 foreach (var x in this.languagesInSelectedRegion)

@@ -109,7 +109,10 @@ namespace FenteVel.Tests
         [InlineData("/path:SP510")]
         public void TheCommandLinePreselectsADevice(string argument)
         {
-            using (var wizard = new Wizard(Devices.Evolve65 + Devices.Speak510, argument))
+            // Before the Speak 510 come a device without a serial number and one whose serial number is a part of the Speak 510's.
+            var devices = Devices.Evolve65.Replace("serialNumber='EV65SN' ", "") +
+                          Devices.Evolve65.Replace("'ev65'", "'ev65b'").Replace("EV65SN", "SN") + Devices.Speak510;
+            using (var wizard = new Wizard(devices, argument))
             {
                 Assert.Equal("Speak 510", wizard.Devices.SelectedItem.ToString());
             }

@@ -128,6 +128,23 @@ namespace FenteVel.Tests
         }
 
         [Fact]
+        public void WithoutARegionToChooseTheBaseLanguageIsNotWarnedOf()
+        {
+            var dockable = Devices.Speak510.Replace("selfPowered='true'", "dockableHeadset='true'");
+            using (var wizard = new Wizard(dockable))
+            {
+                wizard.Next();
+                wizard.Choose(Hardware.Package("2.2.0", "0422", "<FirmwareFile name='es.bin' languageId='3082' languageName='Spanish'/>"));
+                wizard.Next();
+                Assert.False(wizard.Find<ComboBox>("comboBoxRegion").Visible);
+
+                wizard.Next();
+                Assert.Empty(wizard.Messages);
+                Assert.IsType<GenericDownloadPage>(wizard.CurrentPage);
+            }
+        }
+
+        [Fact]
         public void APreferredRegionIsSelectedAndAPackageWithoutRegionsSkipsThePage()
         {
             using (var wizard = new Wizard(Devices.Speak510, "/region:1"))
