@@ -114,10 +114,15 @@ namespace FenteVel
                     MessageBox.Show(controller.ContainerForm, Properties.Resources.HeadsetConnectionNeeded,
                         Properties.Resources.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     controller.GotoStartPage();
+                    return;
                 }
 
                 controller.ShowWaitCursor = true;
-                backgroundWorker1.RunWorkerAsync(webPath);
+                // A cancelled lookup that is still running shows this page again when it ends.
+                if (!backgroundWorker1.IsBusy)
+                {
+                    backgroundWorker1.RunWorkerAsync(webPath);
+                }
             }
             catch (Exception ex)
             {
@@ -335,6 +340,7 @@ namespace FenteVel
             {
                 e.Result = ex;
             }
+            e.Cancel = backgroundWorker1.CancellationPending;
         }
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -342,6 +348,10 @@ namespace FenteVel
             controller.ShowWaitCursor = false;
             if (backgroundWorker1.CancellationPending || e.Cancelled)
             {
+                if (controller.IsCurrentPage(this))
+                {
+                    OnVisible();
+                }
                 return;
             }
 

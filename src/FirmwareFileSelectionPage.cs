@@ -115,9 +115,9 @@ namespace FenteVel
                 }
             }
 
-            // The hint to press Next is shown only for a valid file whose build vector has neither
-            // region- nor language-specific firmware files.
-            this.labelBottomStatus.Visible = isValidFwFile && (this.model.FirmwareUpdateApi.BuildVectorInfo != null && !this.model.FirmwareUpdateApi.BuildVectorInfo.HasRegionSpecificFirmwareFiles && !this.model.FirmwareUpdateApi.BuildVectorInfo.HasLanguageSpecificFirmwareFiles);
+            // The hint to press Next is shown only for a valid file whose build vector, if it has
+            // one, has neither region- nor language-specific firmware files.
+            this.labelBottomStatus.Visible = isValidFwFile && (this.model.FirmwareUpdateApi.BuildVectorInfo == null || (!this.model.FirmwareUpdateApi.BuildVectorInfo.HasRegionSpecificFirmwareFiles && !this.model.FirmwareUpdateApi.BuildVectorInfo.HasLanguageSpecificFirmwareFiles));
             this.controller.NextButtonEnabled = this.isValidFwFile;
         }
 

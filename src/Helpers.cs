@@ -24,13 +24,25 @@ namespace FenteVel
         {
             int realProductId = deviceInfo.ProductId;
             UsbHidDevice.UsbHidDevice device = new UsbHidDevice.UsbHidDevice(deviceInfo);
-            if (device.HasGnProtocolSupport)
+            try
             {
-                GnProtocolOverUsbHid.GnProtocolOverUsbHid gnProtocolHandler = new GnProtocolOverUsbHid.GnProtocolOverUsbHid(device);
-                realProductId = GnpIdentPid.Read(gnProtocolHandler, 1);
-                ((IDisposable)gnProtocolHandler).Dispose();
+                if (device.HasGnProtocolSupport)
+                {
+                    GnProtocolOverUsbHid.GnProtocolOverUsbHid gnProtocolHandler = new GnProtocolOverUsbHid.GnProtocolOverUsbHid(device);
+                    try
+                    {
+                        realProductId = GnpIdentPid.Read(gnProtocolHandler, 1);
+                    }
+                    finally
+                    {
+                        ((IDisposable)gnProtocolHandler).Dispose();
+                    }
+                }
             }
-            device.Dispose();
+            finally
+            {
+                device.Dispose();
+            }
             if (realProductId != deviceInfo.ProductId)
             {
                 var updatedDeviceInfo = new UsbHidDeviceInfo(deviceInfo.VendorId, realProductId, deviceInfo.Name, deviceInfo.FirmwareVersion, deviceInfo.SerialNumber, deviceInfo.DeviceInstanceId);
