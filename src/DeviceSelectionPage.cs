@@ -46,7 +46,7 @@ namespace FenteVel
             model.DevicesAddedOrRemoved += OnAvailableDevicesChanged;
         }
 
-        #region IPage members
+        #region IWizardPage members
 
         public Panel MainPanel
         {
@@ -162,16 +162,16 @@ namespace FenteVel
 
             // First device with PID 9309 or 9310; OTA headsets are queried through it, so without
             // one no OTA entries are listed.
-            var regularFwuDeviceVersion = default(FwuDevice);
+            FwuDevice dongleDevice = null;
 
             // In rare cases the comboBoxDevices.Item array has ended up containing nulls,
             // so check for that before calling dispose.
             foreach (var item in comboBoxDevices.Items)
             {
-                var bugcheckFwuDeviceVersion = item as FwuDevice;
-                if (bugcheckFwuDeviceVersion != null)
+                var oldFwuDevice = item as FwuDevice;
+                if (oldFwuDevice != null)
                 {
-                    bugcheckFwuDeviceVersion.Dispose();
+                    oldFwuDevice.Dispose();
                 }
             }
             comboBoxDevices.Items.Clear();
@@ -184,15 +184,15 @@ namespace FenteVel
             // Two or more devices to restore make the target ambiguous, which OnNext reports.
             multipleDevicesInUpdateMode = recoverableDevices.Count > 1;
 
-            foreach (var fwuDevice1 in fwuDevices)
+            foreach (var availableDevice in fwuDevices)
             {
-                comboBoxDevices.Items.Add(fwuDevice1);
+                comboBoxDevices.Items.Add(availableDevice);
                 // A remembered device takes priority; command-line matching runs only when there
                 // was no earlier selection of any kind.
                 if (previouslySelectedDevice != null &&
-                    fwuDevice1.HidDevice.Equals(previouslySelectedDevice))
+                    availableDevice.HidDevice.Equals(previouslySelectedDevice))
                 {
-                    selection = fwuDevice1;
+                    selection = availableDevice;
                     selectionHasBeenMade = true;
                 }
                 else if (selection == null)
@@ -200,34 +200,34 @@ namespace FenteVel
                     // Check if this is the FWU device with a COMMAND_PATH destination
                     // specified at the command line.
                     if (model.TargetDeviceUsbPath != null &&
-                        fwuDevice1.HidDevice.TopLevelCollections.Any(
+                        availableDevice.HidDevice.TopLevelCollections.Any(
                             x => x.DevicePath.Equals(model.TargetDeviceUsbPath, StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        selection = fwuDevice1;
+                        selection = availableDevice;
                         selectionHasBeenMade = true;
                     }
                     // Check if this is the FWU device with a serial number 
                     // specified at the command line.
                     else if (model.TargetDeviceSerialNumber != null &&
-                        model.TargetDeviceSerialNumber.Equals(fwuDevice1.HidDevice.SerialNumber))
+                        model.TargetDeviceSerialNumber.Equals(availableDevice.HidDevice.SerialNumber))
                     {
-                        selection = fwuDevice1;
+                        selection = availableDevice;
                         selectionHasBeenMade = true;
                     }
                     // Check if this is the FWU device with a specific USB PID
                     // specified at the command line.
-                    else if (fwuDevice1.NormalModeProductId == model.TargetDeviceNormalModeUsbProductId)
+                    else if (availableDevice.NormalModeProductId == model.TargetDeviceNormalModeUsbProductId)
                     {
-                        selection = fwuDevice1;
+                        selection = availableDevice;
                         selectionHasBeenMade = true;
                     }
                 }
-                if (regularFwuDeviceVersion == null)
+                if (dongleDevice == null)
                 {
                     // These are LINK_370_UC_USB_PRODUCT_ID and LINK_370_MS_USB_PRODUCT_ID.
-                    if (fwuDevice1.NormalModeProductId == 9309 || fwuDevice1.NormalModeProductId == 9310)
+                    if (availableDevice.NormalModeProductId == 9309 || availableDevice.NormalModeProductId == 9310)
                     {
-                        regularFwuDeviceVersion = fwuDevice1;
+                        dongleDevice = availableDevice;
                     }
                 }
             }
@@ -243,17 +243,17 @@ namespace FenteVel
                 }
             }
 
-            if (regularFwuDeviceVersion != null)
+            if (dongleDevice != null)
             {
                 foreach (var deviceInfo in deviceInfoList)
                 {
-                    var otaDevice = new OtaDeviceInfo(deviceInfo, regularFwuDeviceVersion);
+                    var otaDevice = new OtaDeviceInfo(deviceInfo, dongleDevice);
 
                     // Ignore device unless it supports being updated over the air.
                     try
                     {
                         // A failed read skips the headset just like a missing OTA protocol.
-                        var protocols = GnpIdentFwuProtocol.Read(regularFwuDeviceVersion.GnProtocolHandler, 4);
+                        var protocols = GnpIdentFwuProtocol.Read(dongleDevice.GnProtocolHandler, 4);
 
                         if (!protocols.Contains((byte) Constants.GNP_FWU_PROTOCOL_CSR_OTA))
                         {
@@ -270,9 +270,9 @@ namespace FenteVel
                     // indicated in the device selection list.
                     try
                     {
-                        otaDevice.ProductName = GnpIdentName.Read(regularFwuDeviceVersion.GnProtocolHandler, 4);
-                        otaDevice.FirmwareVersion = GnpIdentVersion.Read(regularFwuDeviceVersion.GnProtocolHandler, 4);
-                        otaDevice.DfuProductId = GnpIdentDfuPid.Read(regularFwuDeviceVersion.GnProtocolHandler, 4);
+                        otaDevice.ProductName = GnpIdentName.Read(dongleDevice.GnProtocolHandler, 4);
+                        otaDevice.FirmwareVersion = GnpIdentVersion.Read(dongleDevice.GnProtocolHandler, 4);
+                        otaDevice.DfuProductId = GnpIdentDfuPid.Read(dongleDevice.GnProtocolHandler, 4);
                     }
                     catch (Exception ex)
                     {
@@ -282,7 +282,7 @@ namespace FenteVel
                     try
                     {
                         // A failed language read is ignored and the headset is still listed.
-                        otaDevice.CurrentLanguage = regularFwuDeviceVersion.GetLanguageCode(4);
+                        otaDevice.CurrentLanguage = dongleDevice.GetLanguageCode(4);
                     }
                     catch (Exception)
                     {
