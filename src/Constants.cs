@@ -28,10 +28,6 @@ namespace FenteVel
         public const Int32 TRIDENT_RECOVERY_VENDOR_ID = 0x074D;
         public const Int32 COPENHAGEN_ADVANCE_PID = 0x1061;
         public const Int32 COPENHAGEN_ADVANCE_MS_PID = 0x1062;
-        /// <summary>
-        /// The device selection page compares against these two values written as literals, so
-        /// changing them here does not change that check.
-        /// </summary>
         public const Int32 LINK_370_UC_USB_PRODUCT_ID = 9309;
         public const Int32 LINK_370_MS_USB_PRODUCT_ID = 9310;
         public const int APACHE_DFU_MODE_PID = 0x1001;

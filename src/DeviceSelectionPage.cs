@@ -160,7 +160,7 @@ namespace FenteVel
                 previouslySelectedDevice = fwuDevice.HidDevice;
             }
 
-            // First device with PID 9309 or 9310; OTA headsets are queried through it, so without
+            // First LINK 370 dongle; OTA headsets are queried through it, so without
             // one no OTA entries are listed.
             FwuDevice dongleDevice = null;
 
@@ -224,8 +224,8 @@ namespace FenteVel
                 }
                 if (dongleDevice == null)
                 {
-                    // These are LINK_370_UC_USB_PRODUCT_ID and LINK_370_MS_USB_PRODUCT_ID.
-                    if (availableDevice.NormalModeProductId == 9309 || availableDevice.NormalModeProductId == 9310)
+                    if (availableDevice.NormalModeProductId == Constants.LINK_370_UC_USB_PRODUCT_ID ||
+                        availableDevice.NormalModeProductId == Constants.LINK_370_MS_USB_PRODUCT_ID)
                     {
                         dongleDevice = availableDevice;
                     }

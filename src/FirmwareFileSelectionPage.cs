@@ -412,17 +412,17 @@ namespace FenteVel
                         // both filters offer the same three choices.
                         switch (this.model.FirmwareUpdateModeUsbProductId)
                         {
-                            case 0x0411:
-                            case 0x0421:
-                            case 0x090D:
-                            case 0x090F:
-                            case 0x091B:
-                            case 0x0948:
-                            case 0x094E:
-                            case 0x0954:
-                            case 0x096A:
-                            case 0x096C:
-                            case 0x2402:
+                            case Constants.SPEAK_410_DFU_USB_PRODUCT_ID:
+                            case Constants.SPEAK_510_DFU_USB_PRODUCT_ID:
+                            case Constants.LINK_220_DFU_USB_PRODUCT_ID:
+                            case Constants.LINK_280_DFU_USB_PRODUCT_ID:
+                            case Constants.BIZ_2400_DUO_DFU_USB_PRODUCT_ID:
+                            case Constants.SPEAK_450_DFU_USB_PRODUCT_ID:
+                            case Constants.EVOLVE_65_DUO_DFU_USB_PRODUCT_ID:
+                            case Constants.EVOLVE_65_MONO_DFU_USB_PRODUCT_ID:
+                            case Constants.BIZ_2400_II_MONO_DFU_USB_PRODUCT_ID:
+                            case Constants.BIZ_2400_II_DUO_DFU_USB_PRODUCT_ID:
+                            case Constants.BIZ_2400_MONO_DFU_USB_PRODUCT_ID:
                                 {
                                     filter = 
                                         String.Format("{0} (*.dfu)|*.dfu|{1} (*.zip)|*.zip|{2} (*.*)|*.*", 

@@ -239,7 +239,7 @@ namespace FenteVel
                             strBuilder.AppendFormat("{0}. If applicable, power the dockable headset off and on.\n", step++);
                         }
 
-                        if (this.model.FirmwareUpdateModeUsbProductId == 0x1001)
+                        if (this.model.FirmwareUpdateModeUsbProductId == Constants.APACHE_DFU_MODE_PID)
                         {
                             strBuilder.AppendFormat("{0}. Wait until the touchscreen on the base turns white or keeps showing a Fenlario logo.\n", step++);
                         }
@@ -390,7 +390,7 @@ namespace FenteVel
                         model.FirmwareUpdateModeUsbProductId)
                     ||
                     (normalModeUsbProductId != 0 &&
-                     UsbUtilities.IsUsbDevicePresent(0x0B0E, normalModeUsbProductId));
+                     UsbUtilities.IsUsbDevicePresent(Constants.GN_OBROLIN_USB_VENDOR_ID, normalModeUsbProductId));
             } while (deviceIsPresent);
         }
 
