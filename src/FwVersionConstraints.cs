@@ -78,7 +78,7 @@ namespace FenteVel
 
             if (productType.HasValue)
             {
-                hexProductTypeId = string.Format("{0:X04}", productType.GetValueOrDefault());
+                hexProductTypeId = string.Format("{0:X04}", productType.Value);
 
                 var versionConstraints = from constraint in constraintsXmlDoc.Descendants("constraint")
                                          where (string)constraint.Parent.Attribute("usbProductId") == hexUsbProductId

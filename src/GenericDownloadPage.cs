@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using FirmwareUpdateApi;
-using FenteVel;
 using FenteVel.Properties;
 
 namespace FenteVel
